@@ -1,0 +1,24 @@
+using System.Collections;
+using UnityEngine;
+using UnityScript.Lang;
+
+public class UtilityMonoBehaviour : MonoBehaviour
+{
+
+    /// <summary>
+    /// Silent defaults. Among the Timer methods, only RegisterTimer accepts this type.
+    /// </summary>
+    public virtual bool OnTick(float deltaTime)
+    {
+        return false;
+    }
+
+    public virtual void OnTickInterval(float deltaTime)
+    {
+    }
+    
+    public virtual IEnumerable OnTimeExpired(string reason)
+    {
+        return null;
+    }
+}
