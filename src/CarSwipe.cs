@@ -26,14 +26,13 @@ public class CarSwipe : MonoBehaviour
 		}
 		else if (Event.current.type == EventType.MouseUp) {			
 			resetDrag = true;
-			// Works on a copy of the local position, so the shifted x is not applied to the
-			// transform.
 			Vector3 posThis = gameObject.transform.localPosition;
 			if (swipe > 0.1f) {
 				posThis.x -= 15;
 			} else if (swipe < -0.1f) {
 			    posThis.x += 15;
 			}
+			gameObject.transform.localPosition = posThis;
 		}
 	}
 }

@@ -28,8 +28,8 @@
 		public bool usePrefs;
 
 		/// <summary>
-		/// Populate runs from here, before any derived constructor body, so the overrides only see
-		/// fields set by this base constructor.
+		/// Populate runs from here, before any derived constructor body; a derived class whose
+		/// Populate needs its own fields calls it again once they are set.
 		/// </summary>
 		public SelectionBase (string carName_, int customizationType_, bool usePrefs_) {
 			carName = carName_;
@@ -180,6 +180,7 @@
 			: base(carName_, customizationType_, usePrefs_) {
 			texturePropertyName = texturePropertyName_;
 			meshContainerName = meshContainerName_;
+			Populate();
 		}
 
 		/// <summary>
@@ -195,6 +196,9 @@
 		}
 		
 		public override void Populate() {
+			// The base constructor's call comes before the container name is set.
+			if(meshContainerName == null)
+				return;
 			if(carName.Length == 0) {
 				Debug.Log("Populate called with no car name set!");
 				return;

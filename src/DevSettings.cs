@@ -16,17 +16,6 @@ public enum Dev {
 }
 
 [Serializable]
-public enum CustomizationType {
-	Airfoil,
-	Hood,
-	Bodykit,
-	Decal,
-	Rim,
-	Paint,
-	Tire
-}
-
-[Serializable]
 public enum AccelerationType {
 	NoThrottleInTurns,
 	FullThrottleAllTheTime,

@@ -22,33 +22,33 @@ public class Profiler : ScriptableUtilityObject
         blocks = new ArrayList(10);
     }
 	
-	public override void UpdateCount(PerformanceCounterType type) {
+	public virtual void UpdateCount(PerformanceCounterType type) {
 		counters[(int)type].count += 1;
 	}
 	
 	/// <summary>
 	/// Amounts are in milliseconds, so the average is milliseconds per call.
 	/// </summary>
-	public override void UpdateValue(PerformanceCounterType type, float amount/* ms */) {
+	public virtual void UpdateValue(PerformanceCounterType type, float amount/* ms */) {
 		counters[(int)type].count += 1;
 		counters[(int)type].value += amount;
 	}
 	
-	public override void Clear() {
+	public virtual void Clear() {
 		for (int i=0; i < counters.Length; ++i) {
 			PerformanceCounter counter = counters[i];
 			counter.Clear();
 		}
 	}
 	
-	public override void Dump() {
+	public virtual void Dump() {
 		for (int i=0; i < counters.Length; ++i) {
 			PerformanceCounter counter = counters[i];
 			DumpCounter((PerformanceCounterType)i);
 		}
 	}
 	
-	public override void DumpCounter(PerformanceCounterType type) {
+	public virtual void DumpCounter(PerformanceCounterType type) {
 		PerformanceCounter counter = counters[(int)type];
 		float avg = 0;
 		if (counter.count > 0) {
@@ -58,7 +58,7 @@ public class Profiler : ScriptableUtilityObject
 		Debug.Log(type + ": " + counter.count + " times " + "@ "+counter.value+" ("+avg+" avg)");
 	}
 	
-	public override void BeginBlock(PerformanceCounterType type) {
+	public virtual void BeginBlock(PerformanceCounterType type) {
 		PerformanceBlock topBlock;
 		if (blocks.Count > 0) {
 			topBlock = (PerformanceBlock)blocks[blocks.Count-1];
@@ -76,7 +76,7 @@ public class Profiler : ScriptableUtilityObject
 		newBlock.startTime = Time.realtimeSinceStartup;
 	}
 	
-	public override void EndBlock(PerformanceCounterType type) {
+	public virtual void EndBlock(PerformanceCounterType type) {
 		PerformanceBlock topBlock;
 		if (blocks.Count > 0) {
 			topBlock = (PerformanceBlock)blocks[blocks.Count-1];
