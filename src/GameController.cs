@@ -324,6 +324,14 @@ public class GameController : MonoBehaviour {
 	    
 	 	SpawnAICars();
 	 	
+		// Back from a pit stop, the kept race controller goes on with the race, with no intro.
+		RaceControllerBase keptRaceController = (RaceControllerBase)FindObjectOfType(typeof(RaceControllerBase));
+		if (keptRaceController) {
+			raceController = keptRaceController;
+			Destroy(ContinueScreen);
+			yield break;
+		}
+		
 		raceIntro = (RaceIntroBase)Instantiate(circuitRaceInfo[currentRaceIndex].raceIntro,new Vector3(0.5f, 0.5f, 0.5f),Quaternion.identity);
 		// The intro is held inactive until the race controller exists and is configured, then
 		// started.

@@ -654,6 +654,8 @@ public class RaceControllerBase : MonoBehaviour
 				// looks them up again.
 				cars = null;
 				raceState = RaceState.PitStopRunning;
+				// Kept through the Garage load, to take the race up again.
+				DontDestroyOnLoad(gameObject);
 				Application.LoadLevel("Garage");
 				break;
 			case RaceState.PitStopRunning:
@@ -666,6 +668,9 @@ public class RaceControllerBase : MonoBehaviour
 				}
 				break;
 			case RaceState.PitStopEnd:
+				// The race level's cars are spawned a frame after it loads.
+				if (!FindObjectOfType(typeof(Car_Base)))
+					break;
 				Debug.Log("RaceState.PitStopEnd");
 				RestoreCarValues();
 				RestoreCameraValues();
@@ -673,6 +678,12 @@ public class RaceControllerBase : MonoBehaviour
 				// up again.
 				ButtonsWired = false;
 				WireUpButtons();
+				// The respawned cars drive on, and the pedals reach the new player car.
+				foreach (Car_Base car in cars) {
+					car.enabled = true;
+				}
+				playerCar = (Car_Player)FindObjectOfType(typeof(Car_Player));
+				playerCar.showSpeed = true;
 				raceState = RaceState.Running;
 				break;
 			case RaceState.Finish:

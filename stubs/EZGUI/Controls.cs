@@ -104,7 +104,7 @@ public class SpriteText : MonoBehaviour
 	public string Text { get { return text; } set { text = value; } }
 }
 
-// Holds its items under its "Mover" child, a row itemSpacing apart.
+// Holds its items under its "Mover" child, in a row itemSpacing apart.
 public class UIScrollList : MonoBehaviour
 {
 	public float itemSpacing = 60;
@@ -117,8 +117,8 @@ public class UIScrollList : MonoBehaviour
 	{
 		Transform mover = transform.Find("Mover");
 		item.gameObject.transform.parent = mover != null ? mover : transform;
+		item.gameObject.transform.localPosition = new Vector3(items.Count * itemSpacing, 0, 0);
 		items.Add(item);
-		OnEnable();
 	}
 
 	public IUIListObject CreateItem(GameObject prefab)
@@ -135,10 +135,11 @@ public class UIScrollList : MonoBehaviour
 			items[i].selected = i == index;
 	}
 
+	// Shows the items again, as when the list comes back into view.
 	public void OnEnable()
 	{
-		for (int i = 0; i < items.Count; i++)
-			items[i].gameObject.transform.localPosition = new Vector3(i * itemSpacing, 0, 0);
+		foreach (IUIListObject item in items)
+			item.gameObject.SetActiveRecursively(true);
 	}
 }
 

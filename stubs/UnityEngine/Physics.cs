@@ -60,7 +60,8 @@ namespace UnityEngine
 		public float drag;
 		public bool isKinematic;
 		public bool freezeRotation;
-		[NonSerialized] internal Vector3 force;
+		// The forces added since the last fixed step.
+		public Vector3 force { get; internal set; }
 
 		public void AddForce(Vector3 f) { force += f; }
 		// The force moves the body; the turn it would give is not modelled.
