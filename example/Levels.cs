@@ -32,8 +32,12 @@ public static class Levels
 	public static GameObject Make(string name, GameObject parent)
 	{
 		GameObject go = new GameObject(name);
-		if (parent != null)
+		if (parent != null) {
 			go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+			go.transform.localRotation = Quaternion.identity;
+			go.transform.localScale = Vector3.one;
+		}
 		return go;
 	}
 

@@ -73,7 +73,7 @@ public static class Play
 		Car_Player car = (Car_Player)UnityEngine.Object.FindObjectOfType(typeof(Car_Player));
 		if (car && car.enabled && car.waypoints != null) {
 			Vector3 target = car.transform.InverseTransformPoint(car.GetCurrentWaypointPosition());
-			Input.SetAxis("Horizontal", Mathf.Clamp(2 * target.x / target.magnitude, -1, 1));
+			Input.SetAxis("Horizontal", target.magnitude > 0 ? Mathf.Clamp(2 * target.x / target.magnitude, -1, 1) : 0);
 			Input.SetAxis("Vertical", 1);
 		}
 		Engine.Frame();

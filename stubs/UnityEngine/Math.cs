@@ -81,7 +81,7 @@ namespace UnityEngine
 			{
 				float m12 = 2 * (y * z - w * x), m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
 				float m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-				float ax = (float)Math.Asin(Mathf.Clamp(-m12, -1, 1)), ay, az;
+				float ax = (float)Math.Atan2(-m12, Math.Sqrt(m02 * m02 + m22 * m22)), ay, az;
 				if (Math.Abs(m12) < 0.99999f) {
 					ay = (float)Math.Atan2(m02, m22);
 					az = (float)Math.Atan2(m10, m11);
