@@ -128,10 +128,12 @@ public class Car_Base : MonoBehaviour {
 	public virtual void GetInput() {
 		Vector3 relative = transform.InverseTransformPoint(GetCurrentWaypointPosition());
 		if (relative.magnitude < WaypointRadius) {
-			SetCurrentWaypoint(currentWaypoint + 1);
+			currentWaypoint++;
 			// Passing the last waypoint completes a lap.
-			if (currentWaypoint == 0)
+			if (currentWaypoint >= waypoints.length) {
+				currentWaypoint = 0;
 				currentLap++;
+			}
 			relative = transform.InverseTransformPoint(GetCurrentWaypointPosition());
 		}
 		
@@ -200,6 +202,6 @@ public class Car_Base : MonoBehaviour {
 	}
 	
 	public virtual void SetCurrentWaypoint(int waypoint) {
-		currentWaypoint = waypoint % waypoints.length;
+		currentWaypoint = waypoint;
 	}
 }

@@ -78,6 +78,8 @@ public abstract class GameTest : IDisposable
 	{
 		ToCountdown(index);
 		Play.Until(() => Race.raceState == RaceState.Running, 400);
+		// The race buttons show from the next frame.
+		Play.Frame();
 		return Race;
 	}
 

@@ -166,7 +166,7 @@ public class RaceTests : GameTest
 		Progress(1, 1, 0);
 		ToRunning(1);
 		Car_AI ai = FindAll<Car_AI>()[0];
-		ai.SetCurrentWaypoint(ai.GetCurrentWaypoint() + Levels.WaypointCount / 4);
+		ai.SetCurrentWaypoint((ai.GetCurrentWaypoint() + Levels.WaypointCount / 4) % Levels.WaypointCount);
 		float[,] expected = { { 0, 0 }, { 1, 0 }, { 0, 1 }, { 0.3f, 0.2f } };
 		for (int type = 0; type < 4; type++) {
 			ai.accelerationType = (AccelerationType)type;
