@@ -287,6 +287,7 @@ public static class Levels
 			Item("Hood1", "Vented Hood", "SelectHood", 1, 400, 0, LockState.Locked),
 			Item("Hood2", "Scoop Hood", "SelectHood", 2, 1200, 2, LockState.Locked),
 			Item("Bodykit1", "Wide Body", "SelectBodykit", 1, 800, 1, LockState.Locked),
+			Item("Bodykit2", "Race Body", "SelectBodykit", 2, 2500, 3, LockState.Locked),
 			Item("Tire1", "Quavevex SPT", "SelectTires", 0, 0, 0, LockState.Free),
 			Item("Tire2", "Quavevex XS", "SelectTires", 1, 0, 1, LockState.Locked),
 			Item("Tire3", "Quavevex LX Platinum", "SelectTires", 2, 0, 0, LockState.Free),

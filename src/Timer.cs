@@ -86,7 +86,7 @@ public class Timer : MonoBehaviour
     /// </summary>
     public virtual IEnumerator RegisterTimer(ScriptableUtilityObject utilityObject, float time, string reason)
     {
-        var remainingWait = time - timerInterval;
+        var remainingWait = time;
         if (time <= timerInterval)
         {
             yield return new WaitForSeconds(time);
@@ -113,7 +113,7 @@ public class Timer : MonoBehaviour
 
     public virtual IEnumerator RegisterTimer(UtilityObject utilityObject, float time, string reason)
     {
-        var remainingWait = time - timerInterval;
+        var remainingWait = time;
         if (time <= timerInterval)
         {
             yield return new WaitForSeconds(time);
@@ -139,7 +139,7 @@ public class Timer : MonoBehaviour
     }
     public virtual IEnumerator RegisterTimer(UtilityMonoBehaviour utilityObject, float time, string reason)
     {
-        var remainingWait = time - timerInterval;
+        var remainingWait = time;
         if (time <= timerInterval)
         {
             yield return new WaitForSeconds(time);
@@ -170,7 +170,7 @@ public class Timer : MonoBehaviour
     public virtual IEnumerator PausableYield(float time)
     {
         float interval = 0.1f;
-        var remainingWait = time - interval;
+        var remainingWait = time;
         if (time <= interval)
         {
             yield return new WaitForSeconds(time);

@@ -41,6 +41,7 @@ namespace UnityEngine
 			errors.Clear();
 			pendingLevel = null;
 			fixedTime = 0;
+			frameTime = 0.02f;
 			Time.Reset();
 			Input.Reset();
 			Application.loadedLevel = -1;
