@@ -17,7 +17,9 @@ public static class Program
 
 		Play.Step("Main menu: Play");
 		Play.Tap("PlayButton");
-		Play.Race();
+		// Until the tutorial is finished, Play leads to the tutorial race; then to the garage.
+		if (Application.loadedLevel >= 2)
+			Play.Race();
 
 		Play.Step("Garage: customize the airfoil and buy the carbon wing");
 		Play.Tap("CustomizePanelButton");

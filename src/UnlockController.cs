@@ -138,9 +138,9 @@ public class UnlockController : MonoBehaviour
 	
 	public virtual
 	void SaveUnlockableState(UnlockableItem item) {
-		// Only states below Unlocked are written, matching what LoadItemStates reads back.
-		if (item.lockState < LockState.Unlocked)
-			PlayerPrefs.SetInt("Unlock_" + item.objectName, (int)item.lockState);
+		// Purchased is written too, so a purchase outlives a restart; LoadItemStates reads it back
+		// for the items that start below Unlocked.
+		PlayerPrefs.SetInt("Unlock_" + item.objectName, (int)item.lockState);
 	}
 	
 	public virtual void Start () {

@@ -10,7 +10,7 @@ using Xunit;
 // Each test plays the example's levels from a fresh prefs file, with the log captured.
 public abstract class GameTest : IDisposable
 {
-	readonly string prefsFile = Path.GetTempFileName();
+	protected readonly string prefsFile = Path.GetTempFileName();
 	readonly TextWriter console = Console.Out;
 	protected readonly StringWriter log = new StringWriter();
 

@@ -299,4 +299,24 @@ public class RaceTests : GameTest
 		Assert.Equal(0, last.GetCurrentWaypoint());
 		Assert.True(race.HasHigherPosition(last, cars[0]));
 	}
+
+	[Fact]
+	public void TireFrictionFollowsTrackConditionTireTypeAndTireLevel()
+	{
+		Progress(1, 1, 0);
+		PlayerPrefs.SetInt("DryTire", 2);
+		PlayerPrefs.SetInt("WetTire", 3);
+		RaceControllerBase race = ToRunning(1);
+		float[,] expected = { { 1.05f, 0.95f, 0.8f }, { 0.65f, 1f, 0.7f }, { 0.45f, 0.55f, 0.9f } };
+		for (int condition = 0; condition < 3; condition++) {
+			race.SetTrackCondition((TrackCondition)condition);
+			for (int tire = 0; tire < 3; tire++)
+				Assert.Equal(expected[condition, tire], race.GetTrackTireFrictionMod((TireType)tire).sideways, 3);
+		}
+
+		PlayerPrefs.SetInt("DryTire", 4);
+		race = ToRunning(1);
+		race.SetTrackCondition(TrackCondition.Snow);
+		Assert.Equal(1.1f, race.GetTrackTireFrictionMod(TireType.Rain).forward, 3);
+	}
 }

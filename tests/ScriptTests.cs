@@ -292,6 +292,12 @@ public class ScriptTests : GameTest
 		Assert.Equal(PurchaseResult.Success, unlocks.PurchaseItem("Airfoil2"));
 		Assert.Equal(LockState.Purchased, unlocks.GetItemState("Airfoil2"));
 		Assert.Equal(500, Game.GetAvailableCredits());
+		// A restart: the prefs read back from their file, the levels built anew.
+		PlayerPrefs.Open(prefsFile);
+		Levels.Register();
+		Boot();
+		Assert.Equal(LockState.Purchased, Find<UnlockController>().GetItemState("Airfoil2"));
+		unlocks = Find<UnlockController>();
 
 		unlocks.Test();
 		MatchCollection results = Regex.Matches(log.ToString(), @"Expecting (\w+)\nUnlockableTest - PurchaseItem\(\w+\) returned (\w+)");
