@@ -82,14 +82,10 @@ public class Car_Base : MonoBehaviour {
 		rearWheels = (WheelCollider[])rear.ToBuiltin(typeof(WheelCollider));
 	}
 	
+	/// <summary>
+	/// Car_Player and Car_AI each drive the car in their own Update.
+	/// </summary>
 	public virtual void Update() {
-		if (waypoints == null || waypoints.length == 0)
-			return;
-		
-		UpdateEngineVars();
-		GetInput();
-		ApplyEngineForce();
-		ApplySteering();
 	}
 	
 	public virtual void OnGUI() {

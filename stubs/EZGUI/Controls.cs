@@ -33,7 +33,7 @@ public class AutoSpriteControlBase : MonoBehaviour
 
 public class UIButton : AutoSpriteControlBase
 {
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
+	public enum CONTROL_STATE { NORMAL, ACTIVE, DISABLED }
 
 	[SerializeField] string text = "";
 	public Rect ClippingRect;
@@ -145,7 +145,7 @@ public class UIScrollList : MonoBehaviour
 
 public static class EZAnimation
 {
-	public enum ANIM_MODE { To, By, FromTo }
+	public enum ANIM_MODE { To }
 	public delegate float Interpolator(float time, float start, float delta, float duration);
 
 	public static float elasticOut(float time, float start, float delta, float duration)

@@ -107,8 +107,7 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		public bool isPlaying;
-		public void Stop() { isPlaying = false; }
+		public void Stop() {}
 	}
 
 	public class Camera : Behaviour

@@ -11,14 +11,12 @@ namespace UnityEngine
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public override bool Equals(object o) { return o is Vector2 && this == (Vector2)o; }
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode(); }
-		public override string ToString() { return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
 	}
 
 	public struct Vector3
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-		public Vector3(float x, float y) : this(x, y, 0) {}
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
@@ -40,7 +38,6 @@ namespace UnityEngine
 		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public override bool Equals(object o) { return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
@@ -165,11 +162,9 @@ namespace UnityEngine
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Abs(float v) { return Math.Abs(v); }
-		public static float Sqrt(float v) { return (float)Math.Sqrt(v); }
 		public static float Tan(float v) { return (float)Math.Tan(v); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Round(float v) { return (float)Math.Round(v, MidpointRounding.ToEven); }
-		public static int RoundToInt(float v) { return (int)Round(v); }
 		public static int CeilToInt(float v) { return (int)Math.Ceiling(v); }
 	}
 
@@ -181,7 +176,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
-		public static Color green { get { return new Color(0, 1, 0, 1); } }
 		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public override string ToString()
 		{
@@ -193,7 +187,6 @@ namespace UnityEngine
 	{
 		public float x, y, width, height;
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public override string ToString() { return "(x:" + x + ", y:" + y + ", width:" + width + ", height:" + height + ")"; }
 	}
 
 	public struct Bounds

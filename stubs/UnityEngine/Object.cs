@@ -135,7 +135,6 @@ namespace UnityEngine
 		public Camera camera { get { return (Camera)GetComponent(typeof(Camera)); } }
 		public AudioSource audio { get { return (AudioSource)GetComponent(typeof(AudioSource)); } }
 		public GUIText guiText { get { return (GUIText)GetComponent(typeof(GUIText)); } }
-		public Collider collider { get { return (Collider)GetComponent(typeof(Collider)); } }
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public Component GetComponent(string type) { return owner.GetComponent(type); }
 		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
@@ -237,7 +236,6 @@ namespace UnityEngine
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public int childCount { get { return children.Count; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

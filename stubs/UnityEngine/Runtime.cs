@@ -32,7 +32,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, C, LeftShift, Escape }
+	public enum KeyCode { None, C, LeftShift }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -42,7 +42,7 @@ namespace UnityEngine
 		public TouchPhase phase;
 	}
 
-	public enum EventType { MouseDown, MouseUp, MouseDrag, Repaint, Layout }
+	public enum EventType { MouseDown, MouseUp, MouseDrag, Repaint }
 
 	public class Event
 	{
@@ -149,7 +149,7 @@ namespace UnityEngine
 		public static bool screenCanDarken = true;
 	}
 
-	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, Android }
+	public enum RuntimePlatform { LinuxPlayer, Android }
 
 	public static class Application
 	{
