@@ -30,6 +30,8 @@ public abstract class GameTest : IDisposable
 	{
 		Console.SetOut(console);
 		File.Delete(prefsFile);
+		// No script threw while the test played.
+		Assert.Empty(Engine.errors);
 	}
 
 	protected static T Find<T>() where T : UnityEngine.Object { return (T)UnityEngine.Object.FindObjectOfType(typeof(T)); }

@@ -132,6 +132,9 @@ public class RaceFlowTests : GameTest
 		ToGarage();
 		Play.Tap("ContinueButton");
 		Assert.Equal("Blank", Application.loadedLevelName);
+		// GameController takes every level past the garage for a race, and finds no car to spawn.
+		Assert.Single(Engine.errors);
+		Engine.errors.Clear();
 	}
 
 	[Fact]
