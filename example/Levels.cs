@@ -8,7 +8,9 @@ public static class Levels
 {
 	public static readonly string[] RaceScenes = { "Track1a", "Track1b", "Track2a", "Track3a", "Track1c" };
 	public const int WaypointCount = 135;
-	public const float TrackRadius = 60;
+	// A stadium: two straights joined by two tight half circles, driven clockwise.
+	public const float StraightLength = 120, CornerRadius = 25;
+	public static readonly float TrackLength = 2 * StraightLength + 2 * Mathf.PI * CornerRadius;
 
 	public static GameObject[] playerCars;
 	public static GameObject aiCar;
@@ -90,10 +92,10 @@ public static class Levels
 		startPositions = Make("StartPositions", null);
 		for (int i = 1; i <= 6; i++) {
 			// Single file behind the first waypoint, facing along the track.
-			float angle = -(6 + 8 * i) / TrackRadius;
+			float distance = -(6 + 8 * i);
 			GameObject slot = Make("StartPosition" + i, startPositions);
-			slot.transform.position = TrackPoint(angle);
-			slot.transform.rotation = Quaternion.Euler(0, Mathf.Atan2((float)Math.Cos(angle), -(float)Math.Sin(angle)) * Mathf.Rad2Deg, 0);
+			slot.transform.position = TrackPoint(distance);
+			slot.transform.LookAt(TrackPoint(distance + 1));
 		}
 		Engine.Prefab(startPositions);
 
@@ -217,10 +219,28 @@ public static class Levels
 		return Engine.Prefab(car);
 	}
 
-	// A point on the circular track, at a height a car body sits.
-	public static Vector3 TrackPoint(float angle)
+	// The point that far along the track from the middle of its first straight, at the height a car
+	// body sits.
+	public static Vector3 TrackPoint(float distance)
 	{
-		return new Vector3(TrackRadius * (float)Math.Sin(angle), 0.5f, TrackRadius * (float)Math.Cos(angle));
+		float s = Mathf.Repeat(distance + StraightLength / 2, TrackLength), half = Mathf.PI * CornerRadius;
+		float x, z;
+		if (s < StraightLength) {
+			x = s - StraightLength / 2;
+			z = CornerRadius;
+		} else if (s < StraightLength + half) {
+			float angle = (s - StraightLength) / CornerRadius;
+			x = StraightLength / 2 + CornerRadius * (float)Math.Sin(angle);
+			z = CornerRadius * (float)Math.Cos(angle);
+		} else if (s < 2 * StraightLength + half) {
+			x = StraightLength / 2 - (s - StraightLength - half);
+			z = -CornerRadius;
+		} else {
+			float angle = (s - 2 * StraightLength - half) / CornerRadius;
+			x = -StraightLength / 2 - CornerRadius * (float)Math.Sin(angle);
+			z = -CornerRadius * (float)Math.Cos(angle);
+		}
+		return new Vector3(x, 0.5f, z);
 	}
 
 	static RaceInfo Race(string scene, RaceType type, StartType start, int aiCars, int laps, float timeLimit, int index)
@@ -426,7 +446,7 @@ public static class Levels
 
 		GameObject waypoints = Make("Waypoints", null);
 		for (int i = 0; i < WaypointCount; i++)
-			Make("Waypoint" + i, waypoints).transform.position = TrackPoint(2 * Mathf.PI * i / WaypointCount);
+			Make("Waypoint" + i, waypoints).transform.position = TrackPoint(TrackLength * i / WaypointCount);
 
 		GameObject skidmarks = Make("Skidmarks", null);
 		Add<MeshFilter>(skidmarks);

@@ -124,6 +124,31 @@ public static class Play
 		return condition();
 	}
 
+	// The race's buttons, each tapped and what it did printed; the track and tire buttons show on
+	// Track1a only.
+	public static void RaceButtons(RaceControllerBase race)
+	{
+		SwitchCamera cameras = Find<SwitchCamera>("Main Camera");
+		Tap("CameraButton");
+		Step("Camera button: bumper camera " + cameras.BumperCamScript.enabled);
+		Tap("CameraButton");
+		Tap("PauseButton");
+		Step("Pause button: time scale " + Time.timeScale + ", pause screen " + (bool)GameObject.Find("PauseScreen"));
+		Tap("PauseButton");
+		Tap("TrackStateButton");
+		Step("Track button: " + race.trackCondition);
+		Tap("TireStateButton");
+		Tap("TrackStateButton");
+		Step("Track button: " + race.trackCondition);
+		Car_Player car = (Car_Player)UnityEngine.Object.FindObjectOfType(typeof(Car_Player));
+		UIPedal brake = Find<UIPedal>("BrakePedal");
+		brake.Press();
+		Frame();
+		Step("Brake pedal pressed: brake " + car.inputParams.brake);
+		brake.Release();
+		Frame();
+	}
+
 	// From a race level's load to the garage: continue, intro pages, the race, the result pages.
 	public static void Race()
 	{
@@ -138,7 +163,10 @@ public static class Play
 		RaceControllerBase race = (RaceControllerBase)UnityEngine.Object.FindObjectOfType(typeof(RaceControllerBase));
 		Until(() => race.raceState == RaceState.Running, 400);
 		Step("Racing " + race.totalLaps + " lap(s)");
+		Frames(100);
+		RaceButtons(race);
 		Until(() => UnityEngine.Object.FindObjectOfType(typeof(RaceOutroBase)), 20000);
+		Step("Skid marks drawn: " + Find<MeshFilter>("Skidmarks").mesh.triangles.Length / 6 + " sections");
 		Step("Results");
 		Until(() => ((RaceOutroBase)UnityEngine.Object.FindObjectOfType(typeof(RaceOutroBase))).outroState == OutroState.WaitForTap, 100);
 		foreach (var label in GUI.drawn)

@@ -166,7 +166,9 @@ public class RaceTests : GameTest
 		Progress(1, 1, 0);
 		ToRunning(1);
 		Car_AI ai = FindAll<Car_AI>()[0];
-		ai.SetCurrentWaypoint((ai.GetCurrentWaypoint() + Levels.WaypointCount / 4) % Levels.WaypointCount);
+		// The car turned so that its waypoint lies to its right.
+		ai.SetCurrentWaypoint((ai.GetCurrentWaypoint() + 20) % Levels.WaypointCount);
+		ai.transform.rotation = Quaternion.LookRotation(Vector3.Cross(ai.GetCurrentWaypointPosition() - ai.transform.position, Vector3.up), Vector3.up);
 		float[,] expected = { { 0, 0 }, { 1, 0 }, { 0, 1 }, { 0.3f, 0.2f } };
 		for (int type = 0; type < 4; type++) {
 			ai.accelerationType = (AccelerationType)type;
