@@ -406,7 +406,7 @@ namespace UnityEngine
 		{
 			for (; type != null && type != typeof(Component) && type != typeof(object); type = type.BaseType) {
 				foreach (FieldInfo f in type.GetFields(Members)) {
-					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsNotSerialized || f.IsInitOnly)
+					if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly)
 						continue;
 					object value;
 					if (CopyValue(f.GetValue(from), map, out value))
@@ -438,7 +438,7 @@ namespace UnityEngine
 				copy = array;
 				return true;
 			}
-			if (type.IsSerializable && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type)) {
+			if (type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(type)) {
 				copy = Activator.CreateInstance(type, true);
 				CopyFields(value, copy, type, map);
 				return true;
