@@ -215,7 +215,13 @@ namespace UnityEngine
 			if (b.awoken || !b.gameObject.active)
 				return;
 			b.awoken = true;
-			MethodInfo m = Method(b.GetType(), "Awake", Type.EmptyTypes);
+			CallNamed(b, "Awake");
+		}
+
+		// Calls the method of that name with no arguments, where the behaviour has one.
+		static void CallNamed(MonoBehaviour b, string name)
+		{
+			MethodInfo m = Method(b.GetType(), name, Type.EmptyTypes);
 			if (m != null)
 				Call(b, m, null);
 		}
@@ -227,9 +233,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in Behaviours()) {
 				if (b.awoken && !b.started && b.enabled && b.gameObject.active && !b.destroyed) {
 					b.started = true;
-					MethodInfo m = Method(b.GetType(), "Start", Type.EmptyTypes);
-					if (m != null)
-						Call(b, m, null);
+					CallNamed(b, "Start");
 				}
 			}
 		}
@@ -276,9 +280,8 @@ namespace UnityEngine
 		internal static void Schedule(MonoBehaviour target, string methodName, float delay)
 		{
 			invokes.Add(new KeyValuePair<float, Action>(Time.time + delay, () => {
-				MethodInfo m = Method(target.GetType(), methodName, Type.EmptyTypes);
-				if (target && m != null)
-					Call(target, m, null);
+				if (target)
+					CallNamed(target, methodName);
 			}));
 		}
 
