@@ -159,9 +159,11 @@ public class Car_Base : MonoBehaviour {
 	
 	public virtual void ApplyEngineForce() {
 		float torque = currentSpeedMPH < TopSpeedMPH ? EngineTorque * GearRatios[CurrentGear] * inputParams.accel : 0;
-		foreach (WheelCollider wheel in rearWheels)
+		foreach (WheelCollider wheel in rearWheels) {
 			wheel.motorTorque = torque;
-		foreach (WheelCollider wheel in GetComponentsInChildren(typeof(WheelCollider)))
+			wheel.brakeTorque = MaxBrakeTorque * inputParams.brake;
+		}
+		foreach (WheelCollider wheel in frontWheels)
 			wheel.brakeTorque = MaxBrakeTorque * inputParams.brake;
 	}
 	
