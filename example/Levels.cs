@@ -213,8 +213,9 @@ public static class Levels
 		Add<MeshRenderer>(Make("Body", customizations));
 		foreach (string part in new string[] { "Airfoil", "Hood", "Bodykit" }) {
 			GameObject options = Make(part, customizations);
+			// Only the first option of each part shows.
 			for (int i = 0; i < 3; i++)
-				Add<MeshRenderer>(Make(part + i, options));
+				Add<MeshRenderer>(Make(part + i, options)).enabled = i == 0;
 		}
 		return Engine.Prefab(car);
 	}
@@ -340,7 +341,9 @@ public static class Levels
 		garage.selectionListItems = new UIListItem[7];
 		garage.tireListItems = new UIListItemContainer[5];
 		garage.UILeader = Make("UILeader", null);
+		// The lock markers start hidden; the car select buttons show them.
 		garage.carLockButton = Make("CarLockButton", null);
+		garage.carLockButton.active = false;
 		garage.raceTimeText = Add<SpriteText>(Make("RaceTimeText", null));
 		garage.scoreTextDescription = Add<SpriteText>(Make("ScoreTextDescription", null));
 		garage.scoreText = Add<SpriteText>(Make("ScoreText", null));
@@ -355,6 +358,7 @@ public static class Levels
 		garage.customizePanel = Make("CustomizePanel", null);
 		garage.customizePanel.transform.position = garage.customizePanelInactivePos;
 		garage.customizeLockButton = Make("CustomizeLockButton", garage.customizePanel);
+		garage.customizeLockButton.active = false;
 		garage.customizeScrollList = Add<UIScrollList>(Make("CustomizeScrollList", garage.customizePanel));
 		Make("Mover", garage.customizeScrollList.gameObject);
 		string[] parts = { "Airfoil", "Hood", "Bodykit", "Decal", "Paint", "Rims", "Tires" };
@@ -401,16 +405,19 @@ public static class Levels
 		Button<UIButton>("BuyButton", garage.storeDialog, "OnItemBuy", garage);
 		Button<UIButton>("CancelButton", garage.storeDialog, "OnItemCancel", garage);
 
-		// Race panel: one list item a race, the description and its lock.
+		// Race panel: one list item a race, the description and its lock. The items start hidden;
+		// the race list shows those that it holds.
 		garage.racePanel = Make("RacePanel", null);
 		garage.racePanel.transform.position = garage.racePanelInactivePos;
 		garage.raceLockButton = Make("RaceLockButton", garage.racePanel);
+		garage.raceLockButton.active = false;
 		garage.raceScrollList = Add<UIScrollList>(Make("RaceScrollList", garage.racePanel));
 		Make("Mover", garage.raceScrollList.gameObject);
 		garage.raceOptions = new UIListItem[RaceScenes.Length];
 		garage.raceDescriptionText = new string[RaceScenes.Length];
 		for (int i = 0; i < RaceScenes.Length; i++) {
 			garage.raceOptions[i] = Button<UIListItem>("RaceOption" + i, garage.racePanel, i == 0 ? "OnTutorialRace" : "OnRace" + i, garage);
+			garage.raceOptions[i].gameObject.active = false;
 			garage.raceDescriptionText[i] = i == 0 ? "Tutorial: learn the track." : "Race " + i + " on " + RaceScenes[i] + ".";
 		}
 		garage.raceDescription = Make("RaceDescription", garage.racePanel);

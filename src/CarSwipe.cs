@@ -3,7 +3,7 @@ using UnityEngine;
 public class CarSwipe : MonoBehaviour
 {
 	int mouseDownX = 0;
-	bool resetDrag = false;
+	bool resetDrag = true;
 	float dragStartTime;
 	float swipe = 0;
 	public int windowWidth = 240;
@@ -13,8 +13,8 @@ public class CarSwipe : MonoBehaviour
 			return;
 		
 		if (Event.current.type == EventType.MouseDrag) {
-			// The first drag event after a release takes the start x, so each swipe is measured
-			// from where that drag began.
+			// The first drag event of a swipe takes the start x, so each swipe is measured from
+			// where that drag began.
 			if (resetDrag) {
 				mouseDownX = (int)Input.mousePosition.x;
 				resetDrag = false;
@@ -32,6 +32,7 @@ public class CarSwipe : MonoBehaviour
 			} else if (swipe < -0.1f) {
 			    posThis.x += 15;
 			}
+			swipe = 0;
 			gameObject.transform.localPosition = posThis;
 		}
 	}

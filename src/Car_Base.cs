@@ -45,7 +45,8 @@ public class Car_Base : MonoBehaviour {
 	public bool debugDisplay;
 	public Vector2 debugDisplayCoords;
 	
-	protected int currentLap;
+	// Set before Start, which a car back from a pit stop runs only once its lap is restored.
+	protected int currentLap = 1;
 	protected WheelCollider[] frontWheels;
 	protected WheelCollider[] rearWheels;
 	
@@ -68,7 +69,6 @@ public class Car_Base : MonoBehaviour {
 		}
 		
 		rigidbody.drag = Drag;
-		currentLap = 1;
 		
 		Array front = new Array();
 		Array rear = new Array();
@@ -136,19 +136,23 @@ public class Car_Base : MonoBehaviour {
 		inputParams.steer = relative.magnitude > 0 ? relative.x / relative.magnitude : 0;
 		bool turning = Mathf.Abs(inputParams.steer) > TurnSteer;
 		
-		switch (accelerationType) {
-		case AccelerationType.FullThrottleAllTheTime:
-			inputParams.accel = 1;
-			inputParams.brake = 0;
-			break;
-		case AccelerationType.NoThrottleInTurns:
-			inputParams.accel = turning ? 0 : 1;
-			inputParams.brake = 0;
-			break;
-		case AccelerationType.BrakingInTurns:
-			inputParams.accel = turning ? 0 : 1;
-			inputParams.brake = turning ? 1 : 0;
-			break;
+		// The player's car keeps the player's throttle and brake unless it is under AI control.
+		Car_Player player = this as Car_Player;
+		if (player == null || player.aiControl) {
+			switch (accelerationType) {
+			case AccelerationType.FullThrottleAllTheTime:
+				inputParams.accel = 1;
+				inputParams.brake = 0;
+				break;
+			case AccelerationType.NoThrottleInTurns:
+				inputParams.accel = turning ? 0 : 1;
+				inputParams.brake = 0;
+				break;
+			case AccelerationType.BrakingInTurns:
+				inputParams.accel = turning ? 0 : 1;
+				inputParams.brake = turning ? 1 : 0;
+				break;
+			}
 		}
 		
 		if (forceBraking) {
@@ -201,5 +205,9 @@ public class Car_Base : MonoBehaviour {
 	
 	public virtual void SetCurrentWaypoint(int waypoint) {
 		currentWaypoint = waypoint;
+	}
+	
+	public virtual void SetCurrentLap(int lap) {
+		currentLap = lap;
 	}
 }

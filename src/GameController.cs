@@ -214,7 +214,7 @@ public class GameController : MonoBehaviour {
 			
 			currentLevelIndex = levelNum;
 			
-			// Scene index 0 and 1 are menus; any other index is handled as a race.
+			// Scene index 0 and 1 are menus; any other index but the Blank scene is handled as a race.
 			if (levelNum == 0)	// 0 is main menu
 			{
 				HandleMainMenuLoaded();
@@ -223,7 +223,7 @@ public class GameController : MonoBehaviour {
 			{	
 				HandleGarageLoaded();
 			}
-			else {	// Everything else is the race
+			else if (Application.loadedLevelName != "Blank") {	// Everything else is the race
 				StartCoroutine(HandleRaceLoaded());       
 			}
 			

@@ -861,21 +861,21 @@ public class GarageController : MonoBehaviour {
 	public virtual void BuyTires(UnlockableItem unlockable, int itemIndex) {
 		
 		// Tire indices pair up as dry 0 or 1 and wet 2 or 3, plus 4 for both. Choosing one hides
-		// the logo of the paired slot, and any single choice hides the combined tire's logo.
+		// the other tire of its kind, and any single choice hides the combined tire's logo.
 		tireLogos[4].SetActiveRecursively(false);
 		
 		int idx = itemIndex;
 		if(idx == 0) {
-			tireLogos[2].SetActiveRecursively(false);
+			tireLogos[1].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("DryTire", itemIndex);
 		} else if(idx == 2) {
-			tireLogos[0].SetActiveRecursively(false);
+			tireLogos[3].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("WetTire", itemIndex);
 		} else if(idx == 1) {
-			tireLogos[3].SetActiveRecursively(false);
+			tireLogos[0].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("DryTire", itemIndex);
 		} else if(idx == 3) {
-			tireLogos[1].SetActiveRecursively(false);
+			tireLogos[2].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("WetTire", itemIndex);
 		} else if(idx == 4) {
 			DisableTireLogos();

@@ -189,6 +189,7 @@ public class RaceControllerBase : MonoBehaviour
 		// Restores the time scale saved at pause, because the game may be paused when this is
 		// called.
 		Time.timeScale = savedTimeScale;
+		AudioListener.pause = false;
 		// Player cars are disabled before the reload so they stop reading input during the
 		// transition.
 		foreach (Car_Player playerCar in (Car_Player[])FindObjectsOfType(typeof(Car_Player))) {
@@ -201,6 +202,7 @@ public class RaceControllerBase : MonoBehaviour
 	public virtual void OnGarageButton()
 	{
 		Time.timeScale = savedTimeScale;
+		AudioListener.pause = false;
 		foreach (Car_Player playerCar in (Car_Player[])FindObjectsOfType(typeof(Car_Player))) {
 			playerCar.enabled = false;
 		}
@@ -326,7 +328,9 @@ public class RaceControllerBase : MonoBehaviour
 					PauseButton.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(PauseButton);
-				PauseScreen = GameObject.Find("PauseScreen");
+				// The level's pause screen is inactive, so one handed over by HookupRaceController stays.
+				if (!PauseScreen)
+					PauseScreen = GameObject.Find("PauseScreen");
 			}
 			if (!CameraButton) {
 				temp = GameObject.Find("CameraButton");
@@ -765,6 +769,7 @@ public class RaceControllerBase : MonoBehaviour
 				if (car.GetType() == typeof(Car_Player)) {
 					playerCar = (Car_Player)car;
 					playerCar.aiControl = false;
+					playerCar.showSpeed = true;
 				}
 			}
 		}
@@ -887,6 +892,7 @@ public class RaceControllerBase : MonoBehaviour
 			savedCars[i].carVelocity 		= car.rigidbody.velocity;
 			savedCars[i].carAngularVelocity	= car.rigidbody.angularVelocity;
 			savedCars[i].carCurrentWaypoint = car.GetCurrentWaypoint();
+			savedCars[i].carCurrentLap		= car.GetCurrentLap();
 			i++;
 		}
 	}
@@ -919,6 +925,7 @@ public class RaceControllerBase : MonoBehaviour
 						car.rigidbody.angularVelocity 	= savedCars[i].carAngularVelocity;
 						Debug.Log("    Setting current waypoint to " + savedCars[i].carCurrentWaypoint);
 						car.SetCurrentWaypoint(savedCars[i].carCurrentWaypoint);
+						car.SetCurrentLap(savedCars[i].carCurrentLap);
 					}
 				}
 			}
@@ -971,11 +978,12 @@ public class RaceControllerBase : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Loading level 0 ends the race session, so the controller is removed there and kept through
-	/// other level loads.
+	/// A controller kept for a pit stop goes on only into the Garage and back to its own race; any
+	/// other level load, level 0 among them, removes it.
 	/// </summary>
 	public virtual void OnLevelWasLoaded(int levelNum) {
-		if (levelNum == 0) {
+		bool pitStop = (raceState == RaceState.PitStopRunning && levelNum == 1) || raceState == RaceState.PitStopEnd;
+		if (levelNum == 0 || !pitStop) {
 			Destroy(gameObject);
 		}
 	}

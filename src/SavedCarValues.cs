@@ -8,4 +8,5 @@ public class SavedCarValues {
 	public Vector3 carVelocity;
 	public Vector3 carAngularVelocity;
 	public int carCurrentWaypoint;
+	public int carCurrentLap;
 }

@@ -212,6 +212,7 @@ public class UnlockController : MonoBehaviour
 		int availableCredits = (int)gameController.GetAvailableCredits();
 		if (availableCredits > 0)
 			gameController.SpendCredits(availableCredits);
+		availableCredits = (int)gameController.GetAvailableCredits();
 		
 		itemToPurchase = "ERROR";
 		result = PurchaseResult.Fail_UnknownItem;

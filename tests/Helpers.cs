@@ -70,6 +70,12 @@ public abstract class GameTest : IDisposable
 	{
 		Boot();
 		Game.LoadRace(Levels.playerCars[0], index);
+		ThroughIntro();
+	}
+
+	// From a race level's load: the tap to continue once it is offered, then a tap a page.
+	protected static void ThroughIntro()
+	{
 		Play.Until(() => Object("ContinueButton") && Get<UIButton>("ContinueButton").Text == "Tap to continue", 400);
 		Play.Tap("ContinueButton");
 		while (Find<RaceIntroBase>() && Find<RaceIntroBase>().introState != IntroState.Inactive)

@@ -40,6 +40,10 @@ public class MenuAndGarageTests : GameTest
 		Car_Base showroomCar = (Car_Base)((GameObject)garage.spawnedCars[0]).GetComponent("Car_Base");
 		Assert.True(showroomCar.rigidbody.isKinematic);
 		Assert.False(showroomCar.enabled);
+		// The car beside the selected one shows one option a part; no lock shows over an open car.
+		foreach (string part in new[] { "Airfoil", "Hood", "Bodykit" })
+			Assert.Single(showroomCar.transform.Find("Customizations").Find(part).GetComponentsInChildren(typeof(MeshRenderer)).Cast<MeshRenderer>(), r => r.enabled);
+		Assert.False(garage.carLockButton.active || garage.raceLockButton.active || garage.customizeLockButton.active);
 
 		Play.Tap("CarSelectRightButton");
 		Assert.Equal(2, garage.activeCarIndex);
@@ -160,15 +164,21 @@ public class MenuAndGarageTests : GameTest
 	public void ChosenTireIsSavedShownAndRaced()
 	{
 		Progress(1, 1, 0);
+		PlayerPrefs.SetInt("DryTire", 1);
+		PlayerPrefs.SetInt("WetTire", 3);
 		GarageController garage = ToGarage();
-		Assert.True(garage.tireLogos[0].active && garage.tireLogos[1].active);
+		Assert.Equal(new[] { false, true, false, true, false }, garage.tireLogos.Select(l => l.active));
 		Play.Tap("SelectTires");
 		Play.Tap(garage.tireListItems[2].transform.Find("TireButton").gameObject);
 		Assert.EndsWith("Would you like to use this tire as your WET racing tire?", garage.storeText.Text);
 		Play.Tap("BuyButton");
 		Assert.Equal(2, PlayerPrefs.GetInt("WetTire"));
-		Assert.True(garage.tireLogos[2].active);
-		Assert.False(garage.tireLogos[0].active);
+		Play.Tap(garage.tireListItems[0].transform.Find("TireButton").gameObject);
+		Play.Tap("BuyButton");
+		Assert.Equal(0, PlayerPrefs.GetInt("DryTire"));
+		Assert.Equal(new[] { true, false, true, false, false }, garage.tireLogos.Select(l => l.active));
+		garage.ShowCurrentTires();
+		Assert.Equal(new[] { true, false, true, false, false }, garage.tireLogos.Select(l => l.active));
 
 		garage.BuyTires(null, 4);
 		Assert.Equal(new[] { false, false, false, false, true }, garage.tireLogos.Select(l => l.active));
@@ -189,6 +199,7 @@ public class MenuAndGarageTests : GameTest
 		Play.Tap("RacePanelButton");
 		Assert.Equal(garage.racePanelActivePos, garage.racePanel.transform.position);
 		Assert.Equal(new[] { "RaceOption0", "RaceOption1" }, Object("RaceScrollList/Mover").transform.Cast<Transform>().Select(t => t.name));
+		Assert.False(Object("RaceOption2"));
 		Play.Tap("RaceOption1");
 		Assert.Equal("Race 1 on Track1b.", Get<UIButton>("RaceDescription/DescriptionText").Text);
 		Assert.Equal("Best Lap Time: " + Color.blue + "00:20:000" + Color.white + "     Best Race Time: " + Color.blue + "00:50:000", garage.raceTimeText.Text);
@@ -208,20 +219,21 @@ public class MenuAndGarageTests : GameTest
 		Progress(1, 1, 0);
 		ToGarage();
 		Transform cars = Object("CarParent").transform;
-		// A swipe is measured from its first drag event; the very first one from x 0.
-		float[] dragsTo = { 0, 110, 140, 60 }, shifts = { 0, 0, -15, 15 };
-		for (int i = 0; i < dragsTo.Length; i++) {
+		// Pressed at 300, dragged through the given points, released at the last: a swipe is
+		// measured from its first drag event, and a plain tap shifts nothing.
+		float[][] gestures = { new float[] { 301, 305 }, new float[] { 301, 340 }, new float[0], new float[] { 301, 260 } };
+		float[] shifts = { 0, -15, 0, 15 };
+		for (int i = 0; i < gestures.Length; i++) {
 			float x = cars.localPosition.x;
-			Input.SetMouse(0, true, new Vector3(100, 100, 0));
+			Input.SetMouse(0, true, new Vector3(300, 100, 0));
 			Play.Frame();
-			Input.SetMouse(0, true, new Vector3(101, 100, 0));
+			foreach (float dragTo in gestures[i]) {
+				Input.SetMouse(0, true, new Vector3(dragTo, 100, 0));
+				Play.Frame();
+			}
+			Input.SetMouse(0, false, Input.mousePosition);
 			Play.Frame();
-			Input.SetMouse(0, true, new Vector3(dragsTo[i], 100, 0));
-			Play.Frame();
-			Input.SetMouse(0, false, new Vector3(dragsTo[i], 100, 0));
-			Play.Frame();
-			if (i > 0)
-				Assert.Equal(x + shifts[i], cars.localPosition.x);
+			Assert.Equal(x + shifts[i], cars.localPosition.x);
 		}
 	}
 

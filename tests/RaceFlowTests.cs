@@ -41,6 +41,7 @@ public class RaceFlowTests : GameTest
 		Play.Tap("RestartButton");
 		Play.Frames(3);
 		Assert.Equal(1, Time.timeScale);
+		Assert.False(AudioListener.pause);
 		Assert.False(race);
 		Assert.Equal(RaceState.Inactive, Race.raceState);
 		Assert.Equal("Track1a", Application.loadedLevelName);
@@ -55,6 +56,7 @@ public class RaceFlowTests : GameTest
 		Play.Tap("GarageButton");
 		Play.Frames(3);
 		Assert.Equal(1, Time.timeScale);
+		Assert.False(AudioListener.pause);
 		Assert.Equal("Garage", Application.loadedLevelName);
 		Assert.False(Race);
 	}
@@ -94,6 +96,9 @@ public class RaceFlowTests : GameTest
 	{
 		Progress(1, 1, 0);
 		RaceControllerBase race = ToRunning(1);
+		Car_Player player = Player;
+		player.SetCurrentWaypoint(Levels.WaypointCount - 1);
+		player.transform.position = player.GetCurrentWaypointPosition();
 		Play.Frames(100);
 		Play.Tap("PitStopButton");
 		Play.Frames(2);
@@ -108,33 +113,69 @@ public class RaceFlowTests : GameTest
 		Assert.Equal("Track1b", Application.loadedLevelName);
 		Assert.Same(race, Race);
 		Assert.Same(race, Get<UIButton>("PitStopButton").scriptWithMethodToInvoke);
-		Car_Player player = Player;
+		player = Player;
 		Assert.True((player.transform.position - playerSaved.carPosition).magnitude < 1);
 		Assert.Equal(playerSaved.carCurrentWaypoint, player.GetCurrentWaypoint());
 		Assert.True(player.enabled && player.showSpeed);
 		Assert.False(Object("ContinueScreen"));
 		Play.Frame();
+		// Back on the lap it left on, with the pause screen at hand.
+		Assert.True(OnScreen("Lap 2/2"));
+		Assert.All(race.cars, car => Assert.Equal(race.savedCars.Single(s => s.carNumber == car.carNumber).carCurrentLap, car.GetCurrentLap()));
+		Play.Tap("PauseButton");
+		Assert.True(Object("PauseScreen/RestartButton"));
+		Play.Tap("PauseButton");
 		Get<UIPedal>("BrakePedal").Press();
 		Engine.Frame();
 		Assert.Equal(1, player.inputParams.brake);
 		Get<UIPedal>("BrakePedal").Release();
 
+		Assert.True(Play.Until(() => race.raceState == RaceState.Finish, 1500));
+		Assert.Equal(3, player.GetCurrentLap());
 		ToEnd();
 		Assert.Equal("Garage", Application.loadedLevelName);
 		Assert.False(race);
 		Assert.True(Game.GetTotalCredits() >= 1000);
 	}
 
+	// After a pit stop, a race picked in its garage, a restart and the pause screen's garage button
+	// each let the kept controller go, and the race loads get their own; with no race in progress
+	// the garage's continue button loads Blank, which runs no race.
 	[Fact]
-	public void GarageContinueWithNoRaceLoadsBlank()
+	public void OtherLoadsAfterAPitStopLetItsControllerGoAndBlankRunsNoRace()
 	{
 		Progress(1, 1, 0);
-		ToGarage();
+		RaceControllerBase kept = ToRunning(1);
+		Play.Tap("PitStopButton");
+		Play.Frames(2);
+		Play.Tap("RacePanelButton");
+		Play.Tap("RaceOption1");
+		Play.Tap("GoRaceButton");
+		ThroughIntro();
+		Assert.True(Play.Until(() => Race && Race.raceState == RaceState.Running, 400));
+		Assert.False(kept);
+
+		foreach (string button in new[] { "RestartButton", "GarageButton" }) {
+			kept = Race;
+			Play.Frame();
+			Play.Tap("PitStopButton");
+			Play.Frames(2);
+			Play.Tap("ContinueButton");
+			Play.Until(() => kept.raceState == RaceState.Running, 10);
+			Play.Frame();
+			Play.Tap("PauseButton");
+			Play.Tap(button);
+			Play.Frames(3);
+			Assert.False(kept);
+			if (button == "RestartButton") {
+				ThroughIntro();
+				Assert.True(Play.Until(() => Race && Race.raceState == RaceState.Running, 400));
+			}
+		}
+		Assert.Equal("Garage", Application.loadedLevelName);
 		Play.Tap("ContinueButton");
+		Play.Frames(3);
 		Assert.Equal("Blank", Application.loadedLevelName);
-		// GameController takes every level past the garage for a race, and finds no car to spawn.
-		Assert.Single(Engine.errors);
-		Engine.errors.Clear();
 	}
 
 	[Fact]

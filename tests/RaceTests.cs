@@ -90,6 +90,8 @@ public class RaceTests : GameTest
 		Assert.True(Player.currentSpeedMPH > 5);
 		Play.Until(() => Race.raceState == RaceState.Running, 200);
 		Assert.False(Player.aiControl);
+		Play.Frame();
+		Assert.True(OnScreen(" MPH"));
 	}
 
 	[Fact]
@@ -115,35 +117,44 @@ public class RaceTests : GameTest
 		Engine.Frame();
 		Assert.Equal(1, player.inputParams.brake);
 
-		Application.platform = RuntimePlatform.Android;
-		Screen.orientation = ScreenOrientation.LandscapeLeft;
-		Input.SetAxis("Horizontal", 0);
-		Input.acceleration = new Vector3(0, 1, 0);
-		Input.SetMouse(0, true, Vector3.zero);
-		Engine.Frames(20);
-		Assert.Equal(-1, player.inputParams.steer, 3);
-		Assert.Equal(0, player.inputParams.accel);
-		Assert.True(player.inputParams.brake > 0);
-
-		Application.platform = RuntimePlatform.LinuxPlayer;
-		Input.SetMouse(0, false, Vector3.zero);
 		player.aiControl = true;
 		Engine.Frame();
 		Vector3 toWaypoint = player.transform.InverseTransformPoint(player.GetCurrentWaypointPosition());
 		Assert.Equal(toWaypoint.x / toWaypoint.magnitude, player.inputParams.steer, 2);
-
 		player.aiControl = false;
-		Get<UIPedal>("BrakePedal").Press();
-		Engine.Frame();
+
+		// On Android: tilt steers, a held touch builds the brake up over a second, the pedals drive.
+		Application.platform = RuntimePlatform.Android;
+		Screen.orientation = ScreenOrientation.LandscapeLeft;
+		Input.acceleration = new Vector3(0, 1, 0);
+		Input.SetMouse(0, true, Vector3.zero);
+		Engine.Frames(25);
+		Assert.Equal(-1, player.inputParams.steer, 3);
+		Assert.Equal(0, player.inputParams.accel);
+		Assert.Equal(0.5f, player.inputParams.brake, 2);
+		Engine.Frames(150);
 		Assert.Equal(1, player.inputParams.brake);
+		Assert.True(player.currentSpeedMPH < 1);
+		Input.SetMouse(0, false, Vector3.zero);
+		Input.acceleration = Vector3.zero;
+
 		Get<UIPedal>("BrakePedal").Release();
 		Get<UIPedal>("GasPedal").Press();
-		Engine.Frame();
-		Assert.Equal(0, player.inputParams.brake);
+		Engine.Frames(100);
 		Assert.Equal(1, player.inputParams.accel);
+		Assert.True(player.currentSpeedMPH > 10);
+		// A pedal's handler runs in the frame it is touched, after the car's Update.
 		Get<UIPedal>("GasPedal").Release();
-		Engine.Frame();
+		Engine.Frames(2);
 		Assert.Equal(0, player.inputParams.accel);
+		WheelCollider[] wheels = player.GetComponentsInChildren(typeof(WheelCollider)).Cast<WheelCollider>().ToArray();
+		Assert.All(wheels, wheel => Assert.Equal(0, wheel.motorTorque));
+		float coasting = player.currentSpeedMPH;
+		Engine.Frames(50);
+		Assert.True(player.currentSpeedMPH <= coasting);
+		Get<UIPedal>("BrakePedal").Press();
+		Engine.Frames(2);
+		Assert.All(wheels, wheel => Assert.Equal(player.MaxBrakeTorque, wheel.brakeTorque));
 	}
 
 	[Fact]

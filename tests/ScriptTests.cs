@@ -298,6 +298,7 @@ public class ScriptTests : GameTest
 		Boot();
 		Assert.Equal(LockState.Purchased, Find<UnlockController>().GetItemState("Airfoil2"));
 		unlocks = Find<UnlockController>();
+		Game.AddTotalCredits(3000);
 
 		unlocks.Test();
 		MatchCollection results = Regex.Matches(log.ToString(), @"Expecting (\w+)\nUnlockableTest - PurchaseItem\(\w+\) returned (\w+)");

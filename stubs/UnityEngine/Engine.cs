@@ -319,7 +319,8 @@ namespace UnityEngine
 		}
 
 		// One frame: Awake/Start, fixed steps with physics, Update, invokes and coroutines,
-		// LateUpdate, OnGUI for each input event and a repaint, then destroys and a level load.
+		// LateUpdate, OnGUI for each input event and a repaint, then a level load and destroys
+		// (those that its OnLevelWasLoaded asked for among them).
 		public static void Frame()
 		{
 			Time.Advance(frameTime);
@@ -348,16 +349,16 @@ namespace UnityEngine
 			Send("OnGUI", true);
 			Event.current = null;
 			AwakeAndStart();
-			foreach (Object obj in pendingDestroy.ToArray())
-				if (obj)
-					DestroyNow(obj);
-			pendingDestroy.Clear();
 			Input.EndFrame();
 			if (pendingLevel != null) {
 				object level = pendingLevel;
 				pendingLevel = null;
 				LoadLevel(level);
 			}
+			foreach (Object obj in pendingDestroy.ToArray())
+				if (obj)
+					DestroyNow(obj);
+			pendingDestroy.Clear();
 		}
 
 		public static void Frames(int count)
