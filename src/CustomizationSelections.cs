@@ -240,6 +240,7 @@
 		public override void UpdateSelected(int newSelected) {
 			if(newSelected < 0 || newSelected >= Num()) {
 				Debug.Log("UpdateSelected - Requested item ("+newSelected+") out of range.  Num = "+Num());
+				return;
 			}
 					
 			activeSelection = newSelected;
@@ -364,6 +365,7 @@
 		public override void UpdateSelected(int newSelected) {
 			if(newSelected < 0 || newSelected >= Num()) {
 				Debug.Log("UpdateSelected - Requested item ("+newSelected+") out of range.  Num = "+Num());
+				return;
 			}
 					
 			activeSelection = newSelected;

@@ -173,9 +173,20 @@ public class GameController : MonoBehaviour {
 			GameObject aiCar = (GameObject)Instantiate(circuitRaceInfo[currentRaceIndex].aiPrefabs[aiCarIndex], startingSpot.transform.position, startingSpot.transform.rotation);
 			Car_Base baseScript = (Car_Base)aiCar.GetComponent("Car_Base");
 			
+			// The race's properties for this AI car, where it has some, as for the player's car.
+			if(i < circuitRaceInfo[currentRaceIndex].aiCarProperties.Length) {
+				AdjustableCarProperties aiCarProperties = circuitRaceInfo[currentRaceIndex].aiCarProperties[i];
+				if(aiCarProperties.TopSpeedMPH > 0)
+					baseScript.TopSpeedMPH = aiCarProperties.TopSpeedMPH;
+				if(aiCarProperties.EngineTorque > 0)
+					baseScript.EngineTorque = aiCarProperties.EngineTorque;
+				if(aiCarProperties.Drag > 0)
+					baseScript.Drag = aiCarProperties.Drag;
+			}
+			
 			//apply class difficulity modifier
 			float torqueBonus = Random.Range(0f,5.0f);
-			// Each AI car gets a random torque boost of 0 to 5 on top of its prefab value.
+			// Each AI car gets a random torque boost of 0 to 5 on top of its prefab or race value.
 			baseScript.EngineTorque += torqueBonus;
 			
 			//unique name
@@ -425,7 +436,7 @@ public class GameController : MonoBehaviour {
 
 	public virtual void SetFaceBookLike()
 	{
-	    if( PlayerPrefs.GetInt("FaceBookLike") != 1 )
+	    if( PlayerPrefs.GetString("FaceBookLike").Length == 0 )
 	        PlayerPrefs.SetString("FaceBookLike","I like Selrelio");
 	    
 	    Application.OpenURL( "http://www.facebook.com/ExampleRacingPage" );

@@ -119,15 +119,15 @@ public class GarageController : MonoBehaviour {
 		{
 			foreach(Touch myTouch in Input.touches)
 	        {
-				if(myTouch.phase == TouchPhase.Began)
+				if(myTouch.phase == TouchPhase.Moved)
 				{
 					RaycastHit hit;
 					GameObject car = (GameObject)spawnedCars[activeCarIndex];
 					
 					if(Physics.Raycast(Camera.main.ScreenPointToRay(myTouch.position), out hit))
 					{
-						// The rotation uses mouse-axis deltas rather than the touch itself, and
-						// only on the frame a touch begins over any collider.
+						// The rotation uses mouse-axis deltas rather than the touch itself, on
+						// each frame a touch moves over any collider.
 						float x = -Input.GetAxis("Mouse X");
 						float y = -Input.GetAxis("Mouse Y");
 						float vel = 10;

@@ -47,6 +47,8 @@ public class RaceOutroBase : MonoBehaviour {
 			HandleWaitForTap();
 			break;
 		case OutroState.Exit:
+			// Left at once, so the half-second wait in HandleExit runs only once.
+			outroState = OutroState.Inactive;
 			StartCoroutine(HandleExit());
 			break;
 		}

@@ -21,7 +21,7 @@ public class WheelSkid : MonoBehaviour
 	private int				lastSkidmark 		= -1;
 	
 	private Vector3			lastEmitPosition 	= Vector3.zero;
-	private float			lastEmitTime		= Time.time;
+	private float			lastEmitTime;
 	
 	private RaceControllerBase		raceController;
 	
@@ -33,6 +33,8 @@ public class WheelSkid : MonoBehaviour
 	public Rigidbody		carRigidBody;
 	
 	public virtual void  Start (){
+		lastEmitTime = Time.time;
+		
 		// Found skidmarks object in scene
 		if(FindObjectOfType(typeof(Skidmarks))) {
 			skidmarks = (Skidmarks)FindObjectOfType(typeof(Skidmarks));
@@ -126,9 +128,9 @@ public class WheelSkid : MonoBehaviour
 					var numToEmit 		= Mathf.CeilToInt(curEmitInterval) - Mathf.CeilToInt(lastEmitInterval);
 					var startEmitPos	= Mathf.CeilToInt(lastEmitInterval);
 					
-					// Runs numToEmit + 1 times, placing each particle along the path from the last
+					// Runs numToEmit times, placing each particle along the path from the last
 					// emit point by its share of the interval.
-					for(var i = 0; i <= numToEmit; i++) {
+					for(var i = 0; i < numToEmit; i++) {
 						var posLerp = Mathf.InverseLerp(lastEmitInterval, curEmitInterval, startEmitPos + i);
 						// Size scale is speed * 0.1 clamped to 0.5..1: full size from 10 up, half
 						// size at 5 or less.

@@ -25,7 +25,7 @@ public class Wing : MonoBehaviour {
 		
 	}
 
-	public virtual void Update () 
+	public virtual void FixedUpdate () 
 	{
 		if(body == null)
 			return;

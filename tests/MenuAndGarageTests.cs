@@ -60,6 +60,19 @@ public class MenuAndGarageTests : GameTest
 		Play.Tap("CarSelectRightButton");
 		Assert.True(garage.carLockButton.active);
 		Assert.True(garage.raceLockButton.active);
+
+		// A finger dragged across the showroom turns the car by the drag.
+		GameObject floor = new GameObject("Showroom");
+		floor.transform.position = new Vector3(0, 0, 5);
+		floor.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
+		Transform car = ((GameObject)garage.spawnedCars[garage.activeCarIndex]).transform;
+		foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Moved }) {
+			Input.touches = new[] { new Touch { position = new Vector2(240, 160), phase = phase } };
+			Input.SetAxis("Mouse X", phase == TouchPhase.Began ? 0 : -2);
+			Play.Frame();
+		}
+		Input.touches = new Touch[0];
+		Assert.Equal(20, car.eulerAngles.y, 2);
 	}
 
 	[Fact]
@@ -85,6 +98,11 @@ public class MenuAndGarageTests : GameTest
 		Play.Tap("SelectRims");
 		Play.Tap(garage.selectionListItems[2].gameObject);
 		Assert.Equal(Color.blue.ToString(), PlayerPrefs.GetString("PlayerCar1(Clone)_Paint"));
+		// An index past the last colour or texture keeps the choice.
+		new PaintSelections("PlayerCar1(Clone)", true).UpdateSelected(4);
+		new RimSelections("PlayerCar1(Clone)", true).UpdateSelected(3);
+		Assert.Equal(Color.blue.ToString(), PlayerPrefs.GetString("PlayerCar1(Clone)_Paint"));
+		Assert.Equal("RimGold", PlayerPrefs.GetString("PlayerCar1(Clone)_Rim"));
 
 		Play.Tap("RacePanelButton");
 		Play.Tap("RaceOption1");

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -212,8 +213,14 @@ public class RaceFlowTests : GameTest
 		Assert.True(OnScreen("You have unlocked these items:\n    Carbon Wing\n    Vented Hood\n    Quavevex LE Sport\n    Spoiler"));
 		Play.TapScreen();
 		Assert.True(OnScreen("You have unlocked these items:\n    Skirt\n    Mirror"));
+		// The last tap ends the outro once, even when a long frame ends its wait.
 		Play.TapScreen();
-		Play.Frames(30);
+		Play.Frames(10);
+		Engine.frameTime = 0.5f;
+		Play.Frame();
+		Engine.frameTime = 0.02f;
+		Play.Frames(3);
+		Assert.Single(Regex.Matches(log.ToString(), "HandleRaceOutroFinished"));
 		Assert.Equal("Garage", Application.loadedLevelName);
 		Assert.True(Game.TutorialFinished());
 		Assert.Equal(1, PlayerPrefs.GetInt("CurrentRaceIndex"));

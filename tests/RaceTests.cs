@@ -9,6 +9,11 @@ public class RaceTests : GameTest
 	{
 		Progress(1, 1, 0);
 		Boot();
+		AdjustableCarProperties firstAI = new AdjustableCarProperties();
+		firstAI.TopSpeedMPH = 120;
+		firstAI.EngineTorque = 300;
+		firstAI.Drag = 0.1f;
+		Game.circuitRaceInfo[1].aiCarProperties = new[] { firstAI };
 		Game.LoadRace(Levels.playerCars[1], 1);
 		Assert.True(Object("LoadingScreen(Clone)"));
 		DialogBlurb quips = Get<DialogBlurb>("SelrelioText(Clone)");
@@ -23,7 +28,11 @@ public class RaceTests : GameTest
 		Assert.Same(player.transform, Get<SwitchCamera>("Main Camera").FollowCamScript.target);
 		Car_AI[] ai = FindAll<Car_AI>();
 		Assert.Equal(3, ai.Select(car => car.name).Distinct().Count());
-		Assert.All(ai, car => Assert.InRange(car.EngineTorque, 200, 205));
+		// The first AI car takes the race's properties, the others keep their prefab's; each adds a
+		// torque bonus.
+		Assert.All(ai, car => Assert.InRange(car.EngineTorque, car.name.EndsWith("0") ? 300 : 200, car.name.EndsWith("0") ? 305 : 205));
+		Car_AI first = ai.Single(car => car.name.EndsWith("0"));
+		Assert.Equal(new[] { 120, 0.1f }, new[] { first.TopSpeedMPH, first.Drag });
 		RaceControllerBase race = Race;
 		Assert.Equal("Race1", race.raceName);
 		Assert.Equal(2, race.totalLaps);
@@ -204,8 +213,14 @@ public class RaceTests : GameTest
 		Car_AI ai = FindAll<Car_AI>()[0];
 		ai.rigidbody.velocity = new Vector3(0, 0, 10);
 		Wing wing = (Wing)ai.GetComponentInChildren(typeof(Wing));
-		wing.Update();
+		wing.FixedUpdate();
 		Assert.Equal(50, wing.lift, 3);
+		// Lift is added once a fixed step: a frame between two steps adds none.
+		Engine.Frame();
+		Engine.frameTime = 0.01f;
+		Engine.Frame();
+		Assert.Equal(0, ai.rigidbody.force.y);
+		Engine.frameTime = 0.02f;
 
 		AntiRollBar bar = ai.GetComponents(typeof(AntiRollBar)).Cast<AntiRollBar>().First();
 		// The left wheel lifted off the ground: only the right one is pushed, by half the travel.
