@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityScript.Lang;
 
 public class GameObjectUtility
 {
@@ -9,12 +8,12 @@ public class GameObjectUtility
     /// </summary>
     public static GameObject[] BuiltinArrayAdd(GameObject[] array, GameObject @object)
     {
-        var self_ = new GameObject[checked(Extensions.get_length(array) + (int)1)];
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            self_[i] = array[i];
+        var newArray = new GameObject[array.Length + 1];
+        for (var i = 0; i < array.Length; i++)
+            newArray[i] = array[i];
 
-        self_[checked((int)(Extensions.get_length(self_) - (int) 1))] = @object;
-        return self_;
+        newArray[newArray.Length - 1] = @object;
+        return newArray;
     }
 
     /// <summary>
@@ -22,8 +21,8 @@ public class GameObjectUtility
     /// </summary>
     public static bool BuiltinArrayFind(GameObject[] array, GameObject @object)
     {
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            if ((bool) ((Object) array[i] == (Object) @object))
+        for (var i = 0; i < array.Length; i++)
+            if (array[i] == @object)
                 return true;
 
         return false;

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 
 public class ScriptableUtilityObject : ScriptableObject
 {
@@ -32,12 +31,12 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static ScriptableUtilityObject[] BuiltinArrayAdd(ScriptableUtilityObject[] array, ScriptableUtilityObject @object)
     {
-        var self_ = new ScriptableUtilityObject[checked(Extensions.get_length(array) + (int)1)];
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            self_[i] = array[i];
+        var newArray = new ScriptableUtilityObject[array.Length + 1];
+        for (var i = 0; i < array.Length; i++)
+            newArray[i] = array[i];
 
-        self_[checked((int)(Extensions.get_length(self_) - (int) 1))] = @object;
-        return self_;
+        newArray[newArray.Length - 1] = @object;
+        return newArray;
     }
 
     /// <summary>
@@ -45,21 +44,21 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static ScriptableUtilityObject[] BuiltinArrayInsertAt(ScriptableUtilityObject[] array, ScriptableUtilityObject @object, int index)
     {
-        var self_ = new ScriptableUtilityObject[checked(Extensions.get_length(array) + (int)1)];
+        var newArray = new ScriptableUtilityObject[array.Length + 1];
         var j = 0;
-        for (var i = 0; i < Extensions.get_length(array); i++)
+        for (var i = 0; i < array.Length; i++)
         {
             if (j == index)
             {
-                self_[j] = @object;
-                j = checked((int)(j + (int)1));
+                newArray[j] = @object;
+                j++;
             }
 
-            self_[j] = array[i];
-            j = checked((int)(j + (int)1));
+            newArray[j] = array[i];
+            j++;
         }
 
-        return self_;
+        return newArray;
     }
 
     /// <summary>
@@ -67,8 +66,8 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static int BuiltinArrayFind(ScriptableUtilityObject[] array, ScriptableUtilityObject @object)
     {
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            if ((Object) array[i] == (Object) @object)
+        for (var i = 0; i < array.Length; i++)
+            if (array[i] == @object)
                 return i;
 
         return -1;
@@ -79,33 +78,33 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static ScriptableUtilityObject[] BuiltinArrayRemove(ScriptableUtilityObject[] array, ScriptableUtilityObject @object)
     {
-        MiscUtils.Assert(Extensions.get_length(array) > (int) 0, "array was empty");
-        var self_ = new ScriptableUtilityObject[checked((int)(Extensions.get_length(array) - (int)1))];
+        MiscUtils.Assert(array.Length > 0, "array was empty");
+        var newArray = new ScriptableUtilityObject[array.Length - 1];
         var j = 0;
-        bool flag = false;
-        for (var i = 0; i < Extensions.get_length(array); i++)
+        bool found = false;
+        for (var i = 0; i < array.Length; i++)
         {
-            if ((Object) array[i] != (Object) @object)
+            if (array[i] != @object)
             {
                 // All other elements already fill the shorter array, so the object cannot be
                 // present.
-                if (j == Extensions.get_length(self_))
+                if (j == newArray.Length)
                     return array;
 
-                self_[j] = array[i];
-                j = checked((int)(j + (int)1));
+                newArray[j] = array[i];
+                j++;
             }
             else
             {
-                if ((Object) array[i] == (Object) @object)
-                    flag = true;
+                if (array[i] == @object)
+                    found = true;
             }
         }
 
-        if (!flag)
-            self_ = array;
+        if (!found)
+            newArray = array;
 
-        return self_;
+        return newArray;
     }
 
     /// <summary>
@@ -113,17 +112,15 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static ScriptableUtilityObject[] BuiltinArrayFromCollection(ICollection collection)
     {
-        var array_ = new ScriptableUtilityObject[collection.Count];
+        var newArray = new ScriptableUtilityObject[collection.Count];
         var i = 0;
-        IEnumerator enumerator_ = UnityRuntimeServices.GetEnumerator(collection);
-        for (; enumerator_.MoveNext(); i = checked((int)(i + (int)1)))
+        foreach (var item in collection)
         {
-            var item = enumerator_.Current;
-            array_[i] = (ScriptableUtilityObject) item;
-            UnityRuntimeServices.Update(enumerator_, item);
+            newArray[i] = (ScriptableUtilityObject) item;
+            i++;
         }
 
-        return array_;
+        return newArray;
     }
 
     /// <summary>
@@ -131,10 +128,10 @@ public class ScriptableUtilityObject : ScriptableObject
     /// </summary>
     public static ScriptableUtilityObject[] BuiltinArrayCopy(ScriptableUtilityObject[] array)
     {
-        var self_ = new ScriptableUtilityObject[Extensions.get_length(array)];
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            self_[i] = array[i];
+        var newArray = new ScriptableUtilityObject[array.Length];
+        for (var i = 0; i < array.Length; i++)
+            newArray[i] = array[i];
 
-        return self_;
+        return newArray;
     }
 }

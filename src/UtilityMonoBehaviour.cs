@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityScript.Lang;
 
 public class UtilityMonoBehaviour : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 using System.Collections;
-using Boo.Lang.Runtime;
 using UnityEngine;
-using UnityScript.Lang;
 
 /// <summary>
 /// Plain C# class, so Timer checks it by reference and it has no interval callback.
@@ -20,12 +18,12 @@ public class UtilityObject
     }
     public static UtilityObject[] BuiltinArrayAdd(UtilityObject[] array, UtilityObject @object)
     {
-        var self_ = new UtilityObject[checked(Extensions.get_length(array) + (int)1)];
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            self_[i] = array[i];
+        var newArray = new UtilityObject[array.Length + 1];
+        for (var i = 0; i < array.Length; i++)
+            newArray[i] = array[i];
 
-        self_[checked((int)(Extensions.get_length(self_) - (int) 1))] = @object;
-        return self_;
+        newArray[newArray.Length - 1] = @object;
+        return newArray;
     }
 
     /// <summary>
@@ -33,8 +31,8 @@ public class UtilityObject
     /// </summary>
     public static int BuiltinArrayFind(UtilityObject[] array, UtilityObject @object)
     {
-        for (var i = 0; i < Extensions.get_length(array); i++)
-            if ((bool) RuntimeServices.EqualityOperator(array[i], @object))
+        for (var i = 0; i < array.Length; i++)
+            if (object.Equals(array[i], @object))
                 return i;
 
         return -1;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang;
 
 
 // Manages individual wheel skidmark and skid smoke FX.

@@ -1,5 +1,5 @@
-// Stand-in for the engine's script runtime (UnityScript.Lang and Boo.Lang, not served by any
-// registry): the dynamic Array and the helpers that compiled scripts call.
+// Stand-in for the engine's script runtime (UnityScript.Lang, not served by any registry): the
+// dynamic Array that the scripts use.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,29 +32,6 @@ namespace UnityScript.Lang
 			for (int i = 0; i < items.Count; i++)
 				builtin.SetValue(items[i], i);
 			return builtin;
-		}
-	}
-
-	public static class Extensions
-	{
-		public static int get_length(System.Array array) { return array.Length; }
-	}
-
-	public static class UnityRuntimeServices
-	{
-		public static IEnumerator GetEnumerator(object collection) { return ((IEnumerable)collection).GetEnumerator(); }
-		// Writes a changed value type back into the collection; the items here are references.
-		public static void Update(IEnumerator enumerator, object item) {}
-	}
-}
-
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static bool EqualityOperator(object lhs, object rhs)
-		{
-			return lhs == null ? rhs == null || rhs.Equals(lhs) : lhs.Equals(rhs);
 		}
 	}
 }
