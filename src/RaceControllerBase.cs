@@ -79,17 +79,17 @@ public class RaceControllerBase : MonoBehaviour
 			return tireFrictionMod;
 		} else {
 			switch (tireType) {
-				case global::TireType.Normal:
+				case TireType.Normal:
 					// Indexes the friction table by the TrackCondition enum value, so each array
 					// needs one entry per condition in enum order.
 					tireFrictionMod.forward = TireFrictionNormal[(int)trackCondition].forward + normalTireMod;
 					tireFrictionMod.sideways = TireFrictionNormal[(int)trackCondition].sideways + normalTireMod;
 					break;
-				case global::TireType.Rain:
+				case TireType.Rain:
 					tireFrictionMod.forward = TireFrictionRain[(int)trackCondition].forward + wetTireMod;
 					tireFrictionMod.sideways = TireFrictionRain[(int)trackCondition].sideways + wetTireMod;
 					break;
-				case global::TireType.Snow:
+				case TireType.Snow:
 					// Snow entries are used as stored, with no tyre-level bonus, and this replaces
 					// the fresh instance with the array element itself.
 					tireFrictionMod = TireFrictionSnow[(int)trackCondition];
@@ -123,8 +123,8 @@ public class RaceControllerBase : MonoBehaviour
 	
 	public virtual void OnCameraButton()
 	{
-		SwitchCamera SwitchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
-		SwitchCamera.ToggleRaceCamera();
+		SwitchCamera switchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
+		switchCamera.ToggleRaceCamera();
 		UpdateParticles();
 	}
 	
@@ -176,8 +176,8 @@ public class RaceControllerBase : MonoBehaviour
 				}
 				// On the first race the garage button on the pause screen is hidden.
 				if (gameController.currentRaceIndex == 0) {
-					GameObject GarageButton = GameObject.Find("GarageButton");
-					GarageButton.SetActiveRecursively(false);
+					GameObject garageButton = GameObject.Find("GarageButton");
+					garageButton.SetActiveRecursively(false);
 				}
 				paused = true;
 			}
@@ -232,11 +232,11 @@ public class RaceControllerBase : MonoBehaviour
 					rainParticleLightDrops.emit = true;
 				}
 				if (rainParticleWindshield) {
-					SwitchCamera SwitchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
-					if (SwitchCamera) {
+					SwitchCamera switchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
+					if (switchCamera) {
 						// Windshield rain only shows while the bumper camera is active; Normal
 						// turns it off, and other conditions leave it unchanged.
-						rainParticleWindshield.emit = SwitchCamera.BumperCamScript.enabled;
+						rainParticleWindshield.emit = switchCamera.BumperCamScript.enabled;
 					}
 				}
 				break;
@@ -301,7 +301,7 @@ public class RaceControllerBase : MonoBehaviour
 			if (!GasPedal) {
 				temp = GameObject.Find("GasPedal");
 				if (temp) {
-					GasPedal = ((UIPedal)temp.GetComponent(typeof(UIPedal)));
+					GasPedal = (UIPedal)temp.GetComponent(typeof(UIPedal));
 					GasPedal.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(GasPedal);
@@ -309,7 +309,7 @@ public class RaceControllerBase : MonoBehaviour
 			if (!BrakePedal) {
 				temp = GameObject.Find("BrakePedal");
 				if (temp) {
-					BrakePedal = ((UIPedal)temp.GetComponent(typeof(UIPedal)));
+					BrakePedal = (UIPedal)temp.GetComponent(typeof(UIPedal));
 					BrakePedal.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(BrakePedal);
@@ -317,14 +317,14 @@ public class RaceControllerBase : MonoBehaviour
 			if (!PitStopButton) {
 				temp = GameObject.Find("PitStopButton");
 				if (temp) {
-					PitStopButton = ((UIButton)temp.GetComponent(typeof(UIButton)));
+					PitStopButton = (UIButton)temp.GetComponent(typeof(UIButton));
 				}
 				DisableButton(PitStopButton);
 			}
-			if (!(bool)PauseButton) {
+			if (!PauseButton) {
 				temp =  GameObject.Find("PauseButton");
 				if (temp) {
-					PauseButton = ((UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn)));
+					PauseButton = (UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn));
 					PauseButton.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(PauseButton);
@@ -335,7 +335,7 @@ public class RaceControllerBase : MonoBehaviour
 			if (!CameraButton) {
 				temp = GameObject.Find("CameraButton");
 				if (temp) {
-					CameraButton = ((UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn)));
+					CameraButton = (UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn));
 					CameraButton.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(CameraButton);
@@ -343,7 +343,7 @@ public class RaceControllerBase : MonoBehaviour
 			if (!TrackStateButton) {
 				temp = GameObject.Find("TrackStateButton");
 				if (temp) {
-					TrackStateButton = ((UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn)));
+					TrackStateButton = (UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn));
 					TrackStateButton.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(TrackStateButton);
@@ -351,7 +351,7 @@ public class RaceControllerBase : MonoBehaviour
 			if (!TireStateButton) {
 				temp = GameObject.Find("TireStateButton");
 				if (temp) {
-					TireStateButton = ((UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn)));
+					TireStateButton = (UIStateToggleBtn)temp.GetComponent(typeof(UIStateToggleBtn));
 					TireStateButton.scriptWithMethodToInvoke = this;
 				}
 				DisableButton(TireStateButton);
@@ -378,9 +378,9 @@ public class RaceControllerBase : MonoBehaviour
 			gameController = (GameController)FindObjectOfType(typeof(GameController));
 			cars = (Car_Base[])FindObjectsOfType(typeof(Car_Base));
 			Car_Player myCar = (Car_Player)FindObjectOfType(typeof(Car_Player));
-			SwitchCamera SwitchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
-			if (SwitchCamera) {
-				SwitchCamera.SetCameraTarget(myCar.gameObject.transform);
+			SwitchCamera switchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
+			if (switchCamera) {
+				switchCamera.SetCameraTarget(myCar.gameObject.transform);
 			}
 			raceLevelName = Application.loadedLevelName;
 			//Get pause screen
@@ -558,7 +558,7 @@ public class RaceControllerBase : MonoBehaviour
 	{
 		// cars is re-sorted by position every running frame, so cars[0] is the race leader, and
 		// this fires once when the leader reaches the threshold waypoint on lap 1.
-		if (!tireSwitchActive && (cars[0].GetCurrentLap() == 1) && ((int)cars[0].GetCurrentWaypoint() >= waypointThreshold)) {
+		if (!tireSwitchActive && (cars[0].GetCurrentLap() == 1) && (cars[0].GetCurrentWaypoint() >= waypointThreshold)) {
 			SetTrackCondition(TrackCondition.Rain);
 			EnableButton(TireStateButton);
 			tireSwitchActive = true;
@@ -570,7 +570,7 @@ public class RaceControllerBase : MonoBehaviour
 	{
 		// The AI switches to rain tyres a lap later than the player is offered the switch, once
 		// the leader passes the threshold on lap 2.
-		if (!aiTiresSwitched && (cars[0].GetCurrentLap() == 2) && ((int)cars[0].GetCurrentWaypoint() >= waypointThreshold)) {
+		if (!aiTiresSwitched && (cars[0].GetCurrentLap() == 2) && (cars[0].GetCurrentWaypoint() >= waypointThreshold)) {
 			SetTireType(TireType.Rain, false, true);
 			aiTiresSwitched = true;
 			Debug.Log("Switched AI Tires");
@@ -962,8 +962,8 @@ public class RaceControllerBase : MonoBehaviour
 	
 	public virtual void ToggleRaceCamera()
 	{
-		SwitchCamera SwitchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
-		SwitchCamera.ToggleRaceCamera();
+		SwitchCamera switchCamera = (SwitchCamera)Camera.main.GetComponent("SwitchCamera");
+		switchCamera.ToggleRaceCamera();
 		UpdateParticles();
 	}
 	

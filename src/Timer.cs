@@ -41,7 +41,7 @@ public class Timer : MonoBehaviour
     {
         while (true)
         {
-            if (utilityObject && !(utilityObject.OnTick(Time.deltaTime)))
+            if (utilityObject && !utilityObject.OnTick(Time.deltaTime))
             {
                 yield return null;
             }
@@ -57,7 +57,7 @@ public class Timer : MonoBehaviour
     /// </summary>
     public virtual IEnumerator RegisterTickInterval(ScriptableUtilityObject utilityObject, float interval)
     {
-        while ((bool) utilityObject)
+        while (utilityObject)
         {
             yield return new WaitForSeconds(interval);
             utilityObject.OnTickInterval(interval);
@@ -71,7 +71,7 @@ public class Timer : MonoBehaviour
     {
         while (true)
         {
-            if (!(utilityObject.OnTick(Time.deltaTime)))
+            if (!utilityObject.OnTick(Time.deltaTime))
             {
                 yield return null;
             }
@@ -100,7 +100,7 @@ public class Timer : MonoBehaviour
             while (remainingWait > timerInterval)
             {
                 yield return new WaitForSeconds(timerInterval);
-                if (!(paused))
+                if (!paused)
                     remainingWait -= timerInterval;
             }
 
@@ -118,7 +118,7 @@ public class Timer : MonoBehaviour
         {
             yield return new WaitForSeconds(time);
             // UtilityObject is not a UnityEngine.Object, so only a plain reference check applies.
-            if (!((object) utilityObject == null))
+            if (utilityObject != null)
                 utilityObject.OnTimeExpired(reason);
         }
         else
@@ -127,13 +127,13 @@ public class Timer : MonoBehaviour
             while (remainingWait > timerInterval)
             {
                 yield return new WaitForSeconds(timerInterval);
-                if (!(paused))
+                if (!paused)
                     remainingWait -= timerInterval;
             }
 
             yield return new WaitForSeconds(remainingWait);
 
-            if (!((object) utilityObject == null))
+            if (utilityObject != null)
                 utilityObject.OnTimeExpired(reason);
         }
     }
@@ -152,7 +152,7 @@ public class Timer : MonoBehaviour
             while (remainingWait > timerInterval)
             {
                 yield return new WaitForSeconds(timerInterval);
-                if (!(paused))
+                if (!paused)
                     remainingWait -= timerInterval;
             }
 
@@ -181,7 +181,7 @@ public class Timer : MonoBehaviour
             while (remainingWait > interval)
             {
                 yield return new WaitForSeconds(interval);
-                if (!(Game.Instance().paused))
+                if (!Game.Instance().paused)
                     remainingWait -= interval;
             }
             
