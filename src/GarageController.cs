@@ -90,7 +90,7 @@ public class GarageController : MonoBehaviour {
 	private int NORAYCAST_LAYER = 2;
 	private int GUI_LAYER = 8;
 	
-	public new void Start() {
+	public void Start() {
 		SpawnCars();
 		
 		// unlockController is looked up only when a GameController exists; methods that use it
@@ -112,7 +112,7 @@ public class GarageController : MonoBehaviour {
 		}
 	}
 	
-	public new void Update()
+	public void Update()
 	{
 		// Check cars for button input
 		if(spawnedCars[activeCarIndex] != null)
@@ -661,9 +661,9 @@ public class GarageController : MonoBehaviour {
 	// CARS
 	// ********************************
 	public virtual void OnCarSelectLeft() {
-		Vector3 pos = GetPositionForSlot((activeCarIndex-1));
+		Vector3 pos = GetPositionForSlot(activeCarIndex-1);
 		spawnedCarParent.gameObject.transform.position = pos;
-		UpdateSelectedCar((activeCarIndex-1));
+		UpdateSelectedCar(activeCarIndex-1);
 		
 		// A car is playable when its index is below carsUnlockedByRace[MaxRaceIndex]; for example,
 		// if that entry is 3, cars 0 to 2 are open. MaxRaceIndex must stay inside
@@ -693,9 +693,9 @@ public class GarageController : MonoBehaviour {
 		}
 	}
 	public virtual void OnCarSelectRight() {
-		Vector3 pos = GetPositionForSlot((activeCarIndex+1));
+		Vector3 pos = GetPositionForSlot(activeCarIndex+1);
 		spawnedCarParent.gameObject.transform.position = pos;
-		UpdateSelectedCar((activeCarIndex+1));
+		UpdateSelectedCar(activeCarIndex+1);
 		
 		if(activeCarIndex < carsUnlockedByRace.Length)
 		{
@@ -864,20 +864,19 @@ public class GarageController : MonoBehaviour {
 		// the other tire of its kind, and any single choice hides the combined tire's logo.
 		tireLogos[4].SetActiveRecursively(false);
 		
-		int idx = itemIndex;
-		if(idx == 0) {
+		if(itemIndex == 0) {
 			tireLogos[1].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("DryTire", itemIndex);
-		} else if(idx == 2) {
+		} else if(itemIndex == 2) {
 			tireLogos[3].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("WetTire", itemIndex);
-		} else if(idx == 1) {
+		} else if(itemIndex == 1) {
 			tireLogos[0].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("DryTire", itemIndex);
-		} else if(idx == 3) {
+		} else if(itemIndex == 3) {
 			tireLogos[2].SetActiveRecursively(false);
 			PlayerPrefs.SetInt("WetTire", itemIndex);
-		} else if(idx == 4) {
+		} else if(itemIndex == 4) {
 			DisableTireLogos();
 			PlayerPrefs.SetInt("DryTire", itemIndex);
 			PlayerPrefs.SetInt("WetTire", itemIndex);

@@ -22,9 +22,9 @@ public class HookupGameController : MonoBehaviour
 				System.Type buttonType = ButtonsToHookUp[i].GetType();
 				// Exact type match: only plain UIButton and UIStateToggleBtn are wired here.
 				if (buttonType == typeof(UIButton))
-					HookupButton((UIButton) (ButtonsToHookUp[i] as UIButton), gameController);
+					HookupButton((UIButton) ButtonsToHookUp[i], gameController);
 				else if (buttonType == typeof(UIStateToggleBtn))
-					HookupButton((UIStateToggleBtn) (ButtonsToHookUp[i] as UIStateToggleBtn), gameController);
+					HookupButton((UIStateToggleBtn) ButtonsToHookUp[i], gameController);
 			}
 			
 			if (ContinueScreen)

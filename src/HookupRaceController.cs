@@ -22,9 +22,9 @@ public class HookupRaceController : MonoBehaviour
 					// Matches the exact runtime type, so a subclass of UIButton other than UIPedal
 					// is skipped.
 					if (buttonType == typeof(UIButton) || buttonType == typeof(UIPedal))
-						HookupButton((UIButton) (ButtonsToHookUp[i] as UIButton), raceController);
+						HookupButton((UIButton) ButtonsToHookUp[i], raceController);
 					else if (buttonType == typeof(UIStateToggleBtn))
-						HookupButton((UIStateToggleBtn) (ButtonsToHookUp[i] as UIStateToggleBtn), raceController);
+						HookupButton((UIStateToggleBtn) ButtonsToHookUp[i], raceController);
 				}
 			}
 

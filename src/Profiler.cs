@@ -15,8 +15,8 @@ public class Profiler : ScriptableUtilityObject
     public Profiler(string name)
     {
         this.name = name;
-        // 32 slots; any PerformanceCounterType value of 32 or more indexes out of range.
-        counters = new PerformanceCounter[32];
+        // One slot for each PerformanceCounterType below Count.
+        counters = new PerformanceCounter[(int)PerformanceCounterType.Count];
         for (int i = 0; i < counters.Length; ++i)
             counters[i] = new PerformanceCounter();
         blocks = new ArrayList(10);
@@ -36,14 +36,12 @@ public class Profiler : ScriptableUtilityObject
 	
 	public virtual void Clear() {
 		for (int i=0; i < counters.Length; ++i) {
-			PerformanceCounter counter = counters[i];
-			counter.Clear();
+			counters[i].Clear();
 		}
 	}
 	
 	public virtual void Dump() {
 		for (int i=0; i < counters.Length; ++i) {
-			PerformanceCounter counter = counters[i];
 			DumpCounter((PerformanceCounterType)i);
 		}
 	}
@@ -91,7 +89,7 @@ public class Profiler : ScriptableUtilityObject
 		// type passed in. With no blocks it throws.
 		PerformanceBlock block = (PerformanceBlock)blocks[blocks.Count-1];
 		// Seconds converted to milliseconds. For example, 0.004 s records 4.
-		float diff = (float)(Time.realtimeSinceStartup - block.startTime) * (1000f);
+		float diff = (Time.realtimeSinceStartup - block.startTime) * 1000f;
 		UpdateValue(type, diff);
 		blocks.RemoveAt(blocks.Count-1);
 	}

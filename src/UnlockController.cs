@@ -208,10 +208,10 @@ public class UnlockController : MonoBehaviour
 		Debug.Log ("UnlockableTest - PurchaseItem(" + itemToPurchase + ") returned " + result);
 		
 		// Buy something that costs too much - note, this will clear all available credits for the test to work correctly!
-		int availableCredits = (int)gameController.GetAvailableCredits();
+		int availableCredits = gameController.GetAvailableCredits();
 		if (availableCredits > 0)
 			gameController.SpendCredits(availableCredits);
-		availableCredits = (int)gameController.GetAvailableCredits();
+		availableCredits = gameController.GetAvailableCredits();
 		
 		itemToPurchase = "ERROR";
 		result = PurchaseResult.Fail_UnknownItem;
@@ -227,7 +227,7 @@ public class UnlockController : MonoBehaviour
 		
 		// Buy something that should work
 		gameController.AddTotalCredits(1000);
-		availableCredits = (int)gameController.GetAvailableCredits();
+		availableCredits = gameController.GetAvailableCredits();
 		
 		itemToPurchase = "ERROR";
 		result = PurchaseResult.Fail_UnknownItem;

@@ -11,16 +11,16 @@ public class Wing : MonoBehaviour {
 	{
 		// Walks up the hierarchy to the nearest rigidbody, so the wing may sit on any child of the
 		// car.
-		Transform parentRigidbody = this.transform;
+		Transform parentTransform = this.transform;
 		
-		while (parentRigidbody != null && parentRigidbody.rigidbody == null)
+		while (parentTransform != null && parentTransform.rigidbody == null)
 		{
-			parentRigidbody = parentRigidbody.parent;
+			parentTransform = parentTransform.parent;
 		}
 		
-		if(parentRigidbody != null)
+		if(parentTransform != null)
 		{
-			this.body = parentRigidbody.rigidbody;
+			this.body = parentTransform.rigidbody;
 		}
 		
 	}
