@@ -64,7 +64,7 @@ public class MiscUtils : MonoBehaviour {
         Vector2 v = new Vector2(0,0);
         // Expects a space-separated form such as "(1.5, 2)". The brackets and commas are stripped,
         // giving x=1.5 and y=2.
-        string[] ar = str.Split(" "[0]);
+        string[] ar = str.Split(' ');
         for (int i=0; i < ar.Length; i++) {
             ar[i] = ar[i].Replace("(", string.Empty);
             ar[i] = ar[i].Replace(")", string.Empty);
@@ -82,7 +82,7 @@ public class MiscUtils : MonoBehaviour {
     public static Vector3 ParseVector3(string str) {
         Vector3 v = new Vector3(0,0,0);
         // Same format as ParseVector2 with three parts; any part beyond three is ignored.
-        string[] ar = str.Split(" "[0]);
+        string[] ar = str.Split(' ');
         for (int i=0; i < ar.Length; i++) {
             ar[i] = ar[i].Replace("(", string.Empty);
             ar[i] = ar[i].Replace(")", string.Empty);
@@ -101,7 +101,7 @@ public class MiscUtils : MonoBehaviour {
         Quaternion v = Quaternion.identity;
         // Splits on commas instead of spaces. Parts not given keep the identity values, so w
         // defaults to 1.
-        string[] ar = str.Split(","[0]);
+        string[] ar = str.Split(',');
         for (int i=0; i < ar.Length; i++) {
             ar[i] = ar[i].Replace("(", string.Empty);
             ar[i] = ar[i].Replace(")", string.Empty);

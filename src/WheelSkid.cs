@@ -161,7 +161,7 @@ public class WheelSkid : MonoBehaviour
 				lastSkidmark = skidmarks.AddSkidMark(
 										wheelHitInfo.point + (carRigidBody.velocity * skidmarkDeltaTime), 
 										wheelHitInfo.normal, 
-										(forwardWheelSpeed) * 0.1f * Mathf.Clamp01(wheelHitInfo.force / wheelCollider.suspensionSpring.spring), 
+										forwardWheelSpeed * 0.1f * Mathf.Clamp01(wheelHitInfo.force / wheelCollider.suspensionSpring.spring), 
 										lastSkidmark);
 			} else {
 				lastSkidmark = -1;
